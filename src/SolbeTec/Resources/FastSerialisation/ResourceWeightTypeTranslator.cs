@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using SolbeTec.Resources;
 using SolbeTec.Resources.FastSerialisation;
-using SolbeTec.Resources.GMProject;
 
 namespace SolbeTec.Resources.FastSerialisation
 { 

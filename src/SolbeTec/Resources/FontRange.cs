@@ -1,0 +1,14 @@
+namespace SolbeTec.Resources
+{
+    public struct FontRange
+    {
+        public int lower;
+        public int upper;
+
+        public FontRange(int lower, int upper)
+        {
+            this.lower = lower;
+            this.upper = upper;
+        }
+    }
+}

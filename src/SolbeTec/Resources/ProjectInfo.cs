@@ -1,0 +1,10 @@
+namespace SolbeTec.Resources
+{
+    public static class ProjectInfo
+    {
+        /// <summary>
+        /// True while the serialiser links a loaded project.
+        /// </summary>
+        public static bool UsingGMSCSerialiser;
+    }
+}
