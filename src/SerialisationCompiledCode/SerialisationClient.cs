@@ -97,8 +97,8 @@ namespace SerialisationCompiledCode
             // An empty path is used because this unit is never registered with or looked up
             // through a file set.
             var fileUnit = new YYFileUnit("");
-            var unused = new GMSCUserDeserialisationContext {UserContextObject = fileUnit};
-            return parseResource(fileImage, unused);
+            var userContext = new GMSCUserDeserialisationContext {UserContextObject = fileUnit};
+            return parseResource(fileImage, userContext);
         }
         
         /// <summary>
@@ -206,10 +206,10 @@ namespace SerialisationCompiledCode
             // instance hence indirectly forming a graph of all resources inside the project.
             // So need to take note of the dependency to later set the parent from outside the parent's create
             // scope.
-            var lastParentInStack = parentageStack.Count;
-            if (lastParentInStack > 0)
+            var stackDepth = parentageStack.Count;
+            if (stackDepth > 0)
             {
-                var parent = parentageStack[lastParentInStack-1] as ResourceBase;
+                var parent = parentageStack[stackDepth-1] as ResourceBase;
                 var child = resourceInstance as ResourceBase;
                 // The pair is recorded only when both the parent and the child are ResourceBase,
                 // so non-resource ancestors such as plain containers are skipped.
@@ -296,12 +296,12 @@ namespace SerialisationCompiledCode
             var project = fileSet.InitialFile.RootResource as GMProject;
             fileSet.ForEachLoadedFile((path, fileToProcess) =>
             {
-                foreach (var resourceLinkListTriple in fileToProcess.AudioGroupMemberships)
+                foreach (var groupLinkSetter in fileToProcess.AudioGroupMemberships)
                 {
-                    var symLink = resourceLinkListTriple.Item1;
-                    var setterOfThese = resourceLinkListTriple.Item2;
+                    var symLink = groupLinkSetter.Item1;
+                    var setterOfThese = groupLinkSetter.Item2;
 
-                    // Not tampering or depending on object order by design; see the file ConcurrentFileLoader.cs.
+                    // Not tampering or depending on object order by design; see the file ConcurrentFileSetLoader.cs.
                     string thisPath = symLink.path;
                     // Audio groups are matched by path among those the project already holds; a
                     // missing group aborts loading.
@@ -324,12 +324,12 @@ namespace SerialisationCompiledCode
             var project = fileSet.InitialFile.RootResource as GMProject;
             fileSet.ForEachLoadedFile((path, fileToProcess) =>
             {
-                foreach (var resourceLinkListTriple in fileToProcess.TextureGroupMemberships)
+                foreach (var groupLinkSetter in fileToProcess.TextureGroupMemberships)
                 {
-                    var symLink = resourceLinkListTriple.Item1;
-                    var setterOfThese = resourceLinkListTriple.Item2;
+                    var symLink = groupLinkSetter.Item1;
+                    var setterOfThese = groupLinkSetter.Item2;
 
-                    // Not tampering or depending on object order by design; see the file ConcurrentFileLoader.cs.
+                    // Not tampering or depending on object order by design; see the file ConcurrentFileSetLoader.cs.
                     string thisPath = symLink.path;
                     // Texture groups are matched the same way as audio groups, against the
                     // project's own list.
@@ -364,7 +364,7 @@ namespace SerialisationCompiledCode
                     var setter = foldersLinkSetter.Item2;
                     object setThis = foldersLinkSetter.Item3;
 
-                    // Not tampering or depending on object order by design; see the file ConcurrentFileLoader.cs.
+                    // Not tampering or depending on object order by design; see the file ConcurrentFileSetLoader.cs.
                     string targetPath = symLink.path;
                     // A link to the project's own path targets the project itself, because the
                     // project is not in its Folders list.
@@ -405,7 +405,7 @@ namespace SerialisationCompiledCode
                     // references to specific elements of those structures. Those specific elements will
                     // not be hooked up yet. So at the end of full file-set loading we do this link 
                     // resolution to resource structures.
-                    // Not tampering or depending on object order by design; see the file ConcurrentFileLoader.cs.
+                    // Not tampering or depending on object order by design; see the file ConcurrentFileSetLoader.cs.
                     YYFileUnit fileUnitForTarget = fileSet.GetFileByRelativePath(symLink.path);
                     if (fileUnitForTarget != null)
                     {
