@@ -176,10 +176,9 @@ namespace SerialisationCompiledCode
                 {
                     // Takes from the end of the list, so the most recently found references are
                     // loaded first.
-                    TFilePath path = ToLoad[len - 1];
+                    filePath = ToLoad[len - 1];
                     ToLoad.RemoveAt(len - 1);
-                    FilesInFlight.Add(path);
-                    filePath = path;
+                    FilesInFlight.Add(filePath);
                     return true;
                 }
                 filePath = default!;

@@ -210,7 +210,7 @@ namespace SerialisationCompiledCode
             if (stackDepth > 0)
             {
                 var parent = parentageStack[stackDepth-1] as ResourceBase;
-                var child = resourceInstance as ResourceBase;
+                var child = resourceInstance;
                 // The pair is recorded only when both the parent and the child are ResourceBase,
                 // so non-resource ancestors such as plain containers are skipped.
                 if (parent != null && child != null)

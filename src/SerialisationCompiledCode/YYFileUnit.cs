@@ -69,10 +69,9 @@ namespace SerialisationCompiledCode
         public ResourceBase RootResource
         {
             get {
-                var list = ResourceBaseDeclarations;
                 // This throws if nothing was declared; a file with no resources cannot provide a
                 // root.
-                return list[list.Count-1];
+                return ResourceBaseDeclarations[ResourceBaseDeclarations.Count-1];
             }
         }
 
